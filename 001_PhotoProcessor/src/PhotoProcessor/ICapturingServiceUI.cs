@@ -1,0 +1,7 @@
+namespace Mars.quariVia.PhotoProcessor
+{
+    public interface ICapturingServiceUI
+    {
+        bool ShouldOverwriteFile(string filePath);
+    }
+}

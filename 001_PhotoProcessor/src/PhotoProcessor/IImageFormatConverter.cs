@@ -1,0 +1,9 @@
+using System;
+
+namespace Mars.quariVia.PhotoProcessor
+{
+    public interface IImageFormatConverter
+    {
+        string Convert(string fileName);
+    }
+}

@@ -1,0 +1,9 @@
+using ImageProcessorModule;
+
+namespace Mars.quariVia.PhotoProcessor
+{
+    public interface IImageProcessor
+    {
+        ImageProcessorResult Process(string fileName);
+    }
+}

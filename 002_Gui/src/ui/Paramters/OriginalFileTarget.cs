@@ -1,0 +1,13 @@
+using Mars.quariVia.Core;
+
+namespace Mars.quariVia.PhotoProcessor.Gui.Parameters
+{
+    [ServiceMeta(RegisterSelf = true)]
+    public class OriginalFileTarget : FileSystemFileTarget
+    {
+        protected override string GetTargetPath(string fileName, string sourceFile)
+        {
+            return sourceFile;
+        }
+    }
+}
