@@ -53,6 +53,14 @@ namespace Mars.quariVia.Core.Properties
 
         [UserScopedSetting, DefaultSettingValue("300")]
         public int ImageResolution { get { return (int)this["ImageResolution"]; } set { this["ImageResolution"] = value; } }
+
+        /// <summary>Where error reports are written; empty: ErrorReports in the settings folder.</summary>
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string ErrorReportFolder { get { return (string)this["ErrorReportFolder"]; } set { this["ErrorReportFolder"] = value; } }
+
+        /// <summary>Where the newest version is read: a file beside the program or an http address on this machine.</summary>
+        [UserScopedSetting, DefaultSettingValue("version.txt")]
+        public string UpdateAddress { get { return (string)this["UpdateAddress"]; } set { this["UpdateAddress"] = value; } }
     }
 
     /// <summary>

@@ -1,15 +1,8 @@
 using System.Windows.Forms;
 using Autofac;
 using Mars.quariVia.Core;
-using Mars.quariVia.Core.Filters;
-using Mars.quariVia.Core.InfrastructureInterfaces;
-using Mars.quariVia.Core.JpgFilters;
-using Mars.quariVia.Core.Model;
-using Mars.quariVia.Core.Presentation;
 using Mars.quariVia.PhotoProcessor.Gui.Parameters;
 using Mars.quariVia.PhotoProcessor.Gui.Properties;
-using Mars.quariVia.PhotoProcessor.Gui.ViewModel;
-using Mars.quariVia.PhotoProcessor.Gui.ViewModel.Watermark;
 using Module = Autofac.Module;
 using Mars.quariVia.Core.CaptureDestinations;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Mars.Common;
 using Mars.Common.Options;
-using Mars.quariVia.Core.Localization;
-using Mars.quariVia.PhotoProcessor.Gui.Localization;
 using Microsoft.Win32;
 using Settings = Mars.quariVia.Core.Properties.Settings;
 

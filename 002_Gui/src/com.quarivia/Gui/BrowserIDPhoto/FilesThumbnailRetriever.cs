@@ -124,7 +124,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 		{
 			imageList.Images.Add(item.ImagePath, image);
 			var newIndex = imageList.Images.IndexOfKey(item.ImagePath);
-			if (newIndex <= -1 || newIndex >= item.ListViewItem.ListView.VirtualListSize)
+			if (newIndex <= -1 || newIndex >= imageList.Images.Count)
 				return;
 			item.ListViewItem.ImageIndex = newIndex;
 		}

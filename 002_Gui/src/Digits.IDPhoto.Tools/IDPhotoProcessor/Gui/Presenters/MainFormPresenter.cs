@@ -11,7 +11,6 @@ namespace Mars.quariVia.PhotoProcessor.Gui
    using Mars.Common.Core;
    using Mars.Common.Tools;
    using Mars.Common.Options;
-   using Mars.quariVia.Common;
    using Mars.quariVia.Core.Options;
    using Mars.quariVia.Core.Processing;
    using Mars.quariVia.Core.UI;
