@@ -10,6 +10,7 @@ namespace Mars.quariVia.Core.UI
     /// <summary>
     /// The main window: main menu, main panel, commands panel and status bar.
     /// </summary>
+    [ServiceMeta(RegisterSelf = true, Shared = true)]
     public class MainForm : Form, IStatusService, IInfoBarControls
     {
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };

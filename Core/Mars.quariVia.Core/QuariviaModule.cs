@@ -35,7 +35,6 @@ namespace Mars.quariVia.Core
             builder.RegisterType<FileCaptureDestination>().AsSelf();
             builder.RegisterType<TwainCaptureDestination>().AsSelf();
             builder.RegisterType<ClipboardCaptureDestination>().AsSelf().PropertiesAutowired();
-            builder.RegisterType<MainForm>().AsSelf().AsImplementedInterfaces().SingleInstance().PropertiesAutowired();
             RegisterAssemblyServices(builder, typeof(QuariviaModule<,>).Assembly);
 
             var moduleAssembly = GetType().Assembly;
