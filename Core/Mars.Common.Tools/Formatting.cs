@@ -58,10 +58,13 @@ namespace Mars.Common.Tools
     public static class DemoTextExtensions
     {
         /// <summary>
-        /// Draws the text diagonally across the picture, large and half transparent.
+        /// Draws the text diagonally across the picture, large and half transparent; a picture with a
+        /// palette (GIF, a grey JPEG) can't be drawn on and is left as it is.
         /// </summary>
         public static void DrawDemoText(this Bitmap bitmap, string text)
         {
+            if ((bitmap.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0)
+                return;
             using (var graphics = Graphics.FromImage(bitmap))
             {
                 var diagonal = Math.Sqrt(bitmap.Width * bitmap.Width + bitmap.Height * bitmap.Height);

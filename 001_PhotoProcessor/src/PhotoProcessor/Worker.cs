@@ -134,7 +134,7 @@ namespace Mars.quariVia.PhotoProcessor
                 DeleteFile(destFile);
                 MoveFile(sourceFile, destFile);
             }
-            else
+            else if (!File.Exists(destFile))
                 MoveFile(sourceFile, destFile);
         }
 

@@ -45,7 +45,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 				worker.Execute();
 				OnCompleted(!canceled, files.Length, worker);
 			});
-			Observable.FromEventPattern(h => ProgressForm.Canceled += h, h => ProgressForm.Canceled -= h)
+			Observable.FromEventPattern(h => ProgressForm.Canceled += h, h => ProgressForm.Canceled -= h).TakeUntil(completed)
 				.Subscribe(_ => OnCancelRequest());
 			ProgressForm.SetText(string.Format(Properties.Resources.ProgressFileCount, 1, files.Length));
 			ProgressForm.SetProgressLimit(files.Length);
@@ -69,7 +69,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 		private Worker CreateWorker(string[] files, IFileTarget target)
 		{
 			var converter = GetImageConverter();
-			var parameters = new Worker.Parameters(files, target, Properties.Settings.Default.DestinationUnprocessed, Properties.Settings.Default.Remove, Properties.Settings.Default.RemoveToRecycle);
+			var parameters = new Worker.Parameters(files, target, Properties.Settings.Default.MoveUnprocessed ? Properties.Settings.Default.DestinationUnprocessed : null, Properties.Settings.Default.Remove, Properties.Settings.Default.RemoveToRecycle);
 			var worker = new Worker(parameters, this, converter, FileSystem);
 			worker.QueryFileOverwrite += QueryFileOverwrite;
 			worker.FileProcessing += (obj, args) => 

@@ -7,7 +7,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Parameters
     {
         protected override string GetTargetPath(string fileName, string sourceFile)
         {
-            return sourceFile;
+            return Common.Tools.IOUtils.ChangeExtension(sourceFile, System.IO.Path.GetExtension(fileName));
         }
     }
 }
