@@ -99,5 +99,31 @@ namespace Tests
             Assert.Equal(1, worker.CanceledCount);
             Assert.Equal("kept", File.ReadAllText(Path.Combine(destination, "a.jpg")));
         }
+    
+        [Fact]
+        public void EngineSavesWithTheJpegQualitySizeLimitAndResolutionSet()
+        {
+            var settings = Mars.quariVia.Core.Properties.Settings.Default;
+            var folder = TestEnvironment.NewFolder();
+            System.Func<string, long> process = name =>
+            {
+                var file = TestEnvironment.Picture(folder, name, 900, 1200);
+                Assert.Equal(ImageProcessorResult.Success, ImageProcessing.Process(file, ImageProcessorMode.Default));
+                return new FileInfo(file).Length;
+            };
+            settings.ImageCompression = 0;
+            var best = process("best.jpg");
+            settings.ImageCompression = 70;
+            Assert.True(process("low.jpg") < best);
+            settings.ImageCompression = 0;
+            settings.LimitImageSize = true;
+            settings.ImageSizeLimit = 10;
+            settings.SetImageResolution = true;
+            settings.ImageResolution = 150;
+            Assert.True(process("limited.jpg") <= 10 * 1024);
+            using (var image = System.Drawing.Image.FromFile(Path.Combine(folder, "limited.jpg")))
+                Assert.Equal(150, (int)image.HorizontalResolution);
+            settings.Reload();
+        }
     }
 }

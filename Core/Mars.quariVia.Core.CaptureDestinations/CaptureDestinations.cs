@@ -1,4 +1,8 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
@@ -28,6 +32,26 @@ namespace Mars.quariVia.Core.CaptureDestinations
         {
             var copy = new Bitmap(image);
             Observable.Start(() => Clipboard.SetImage(copy), UIScheduler).Wait();
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                ShareWithX11(copy);
+        }
+
+        /// <summary>
+        /// Other X11 programs paste PNG data, which Mono's clipboard does not offer: xclip serves it.
+        /// </summary>
+        private static void ShareWithX11(Image image)
+        {
+            var file = Path.Combine(Path.GetTempPath(), "idphoto-clipboard.png");
+            image.Save(file, ImageFormat.Png);
+            try
+            {
+                using (var xclip = Process.Start(new ProcessStartInfo("xclip", "-selection clipboard -t image/png -i \"" + file + "\"") { UseShellExecute = false }))
+                    xclip.WaitForExit(5000);
+            }
+            catch (Win32Exception)
+            {
+                // no xclip: Mono's own clipboard only
+            }
         }
     }
 

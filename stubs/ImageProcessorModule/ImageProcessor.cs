@@ -124,6 +124,22 @@ namespace ImageProcessorModule
             }
             if (image != bitmap)
                 image.Dispose();
+            if (settings.SetImageResolution && format.Equals(ImageFormat.Jpeg))
+                WriteJfifDensity(fileName, settings.ImageResolution);
+        }
+
+        /// <summary>
+        /// Writes the resolution into the JPEG's JFIF header, which libgdiplus leaves without one.
+        /// </summary>
+        private static void WriteJfifDensity(string fileName, int dpi)
+        {
+            var data = File.ReadAllBytes(fileName);
+            if (data.Length < 18 || data[3] != 0xE0 || System.Text.Encoding.ASCII.GetString(data, 6, 4) != "JFIF")
+                return;
+            data[13] = 1;
+            data[14] = data[16] = (byte)(dpi >> 8);
+            data[15] = data[17] = (byte)dpi;
+            File.WriteAllBytes(fileName, data);
         }
     }
 }

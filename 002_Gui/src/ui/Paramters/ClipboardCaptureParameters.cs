@@ -31,6 +31,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Parameters
 
             if (Files.Length > 1) {
                 MessagingService.Exclamation(Resources.SelectExactlyOneImage);
+                IsValid = false;
                 return;
             }
             IsValid = true;
