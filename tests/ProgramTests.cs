@@ -211,7 +211,7 @@ namespace Tests
             using (var app = new App(folder))
             {
                 var pages = ChangeOptions(app, app.Menu("File", "Options..."), d => Tick(d, "Processor", "Show file extension", false), "OK");
-                Assert.Equal(new[] { "Processor" }, pages);
+                Assert.Equal(new[] { "Processor", "External tools" }, pages);
                 App.WaitFor(() => app.Items.SequenceEqual(new[] { "zfolder", "a", "b" }));
                 ChangeOptions(app, app.Menu("File", "Options..."), d => Tick(d, "Processor", "Process subfolders", false), "Cancel");
             }

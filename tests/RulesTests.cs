@@ -32,7 +32,7 @@ namespace Tests
                 Assert.NotNull(target.FileSystemService);
                 Assert.Equal("FileCaptureParameters", container.ResolveKeyed<ICaptureParameters>(typeof(FileCaptureDestination)).GetType().Name);
                 Assert.Equal("ClipboardCaptureParameters", container.ResolveKeyed<ICaptureParameters>(typeof(ClipboardCaptureDestination)).GetType().Name);
-                Assert.Equal(new[] { "FileOptionsPage", "PhotoProcessorOptionsPage" },
+                Assert.Equal(new[] { "ExternalToolsOptionsPage", "FileOptionsPage", "PhotoProcessorOptionsPage" },
                     App.Run(() => container.Resolve<IOptionPage[]>().Select(p => p.GetType().Name).OrderBy(n => n).ToArray()));
             }
         }

@@ -27,7 +27,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 
         public void Execute(string[] files)
         {
-            var startInfo = new ProcessStartInfo(Command, BuildArguments(files)) { UseShellExecute = false };
+            var startInfo = new ProcessStartInfo(Command, BuildArguments(files)) { UseShellExecute = false, WorkingDirectory = Directory };
             var dialog = new ExternalToolDialog() { ExternalToolTitle = Title, Owner = Form.ActiveForm };
             processHandle = new AutoResetEvent(false);
             dialogHandle = new AutoResetEvent(false);
