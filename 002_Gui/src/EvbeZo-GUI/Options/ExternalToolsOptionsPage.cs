@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Mars.Common.Options;
@@ -12,35 +11,70 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Options
     public class ExternalToolsOptionsPage : UserControl, IOptionPage
     {
         private readonly IExternalToolsService toolsService;
-        private readonly BindingSource tools = new BindingSource { DataSource = typeof(ExternalTool) };
         private readonly ListBox lstTools = new ListBox { DisplayMember = "Title", Left = 8, Top = 8, Width = 150, Height = 240 };
         private readonly Button btnAdd = new Button { Text = "Add", Left = 8, Top = 254, Width = 72 };
         private readonly Button btnRemove = new Button { Text = "Remove", Left = 86, Top = 254, Width = 72 };
         private readonly CheckBox chkAfterProcessing = new CheckBox { Text = "Run on each processed file", Left = 170, Top = 164, Width = 240 };
+        private readonly TextBox[] boxes;
+        private bool loading;
 
         public ExternalToolsOptionsPage(IExternalToolsService toolsService)
         {
             this.toolsService = toolsService;
             Name = "ExternalToolsOptionsPage";
             Size = new System.Drawing.Size(428, 289);
-            lstTools.DataSource = tools;
             Controls.AddRange(new Control[] { lstTools, btnAdd, btnRemove, chkAfterProcessing });
             var fields = new[] { "Title", "Command", "Arguments", "Directory" };
+            boxes = new TextBox[fields.Length];
             for (int i = 0; i < fields.Length; i++)
             {
+                var property = typeof(ExternalTool).GetProperty(fields[i]);
                 Controls.Add(new Label { Text = fields[i], Left = 170, Top = 11 + i * 38, AutoSize = true });
-                var box = new TextBox { Name = "txt" + fields[i], Left = 170, Top = 27 + i * 38, Width = 250 };
-                box.DataBindings.Add("Text", tools, fields[i], true, DataSourceUpdateMode.OnPropertyChanged);
+                var box = boxes[i] = new TextBox { Name = "txt" + fields[i], Left = 170, Top = 27 + i * 38, Width = 250 };
+                box.TextChanged += (s, e) => Edit(tool => property.SetValue(tool, box.Text));
                 Controls.Add(box);
             }
-            chkAfterProcessing.DataBindings.Add("Checked", tools, "ExecuteAfterProcessing", true, DataSourceUpdateMode.OnPropertyChanged);
-            btnAdd.Click += (s, e) => tools.Position = tools.Add(new ExternalTool { Title = "New tool" });
+            chkAfterProcessing.CheckedChanged += (s, e) => Edit(tool => tool.ExecuteAfterProcessing = chkAfterProcessing.Checked);
+            lstTools.SelectedIndexChanged += (s, e) => ShowTool();
+            btnAdd.Click += (s, e) => lstTools.SelectedIndex = lstTools.Items.Add(new ExternalTool { Title = "New tool" });
             btnRemove.Click += (s, e) =>
             {
-                if (tools.Current != null)
-                    tools.RemoveCurrent();
+                if (lstTools.SelectedIndex >= 0)
+                    lstTools.Items.RemoveAt(lstTools.SelectedIndex);
+                ShowTool();
             };
-            tools.CurrentItemChanged += (s, e) => lstTools.DisplayMember = "Title";
+            ShowTool();
+        }
+
+        private ExternalTool Current
+        {
+            get { return lstTools.SelectedItem as ExternalTool; }
+        }
+
+        private void ShowTool()
+        {
+            loading = true;
+            var tool = Current ?? new ExternalTool { Arguments = "" };
+            var values = new[] { tool.Title, tool.Command, tool.Arguments, tool.Directory };
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                boxes[i].Text = values[i] ?? "";
+                boxes[i].Enabled = Current != null;
+            }
+            chkAfterProcessing.Checked = tool.ExecuteAfterProcessing;
+            chkAfterProcessing.Enabled = Current != null;
+            loading = false;
+        }
+
+        /// <summary>
+        /// Writes an edit into the selected tool; the list shows its title again.
+        /// </summary>
+        private void Edit(System.Action<ExternalTool> change)
+        {
+            if (loading || Current == null)
+                return;
+            change(Current);
+            lstTools.Items[lstTools.SelectedIndex] = Current;
         }
 
         public string Caption
@@ -60,24 +94,27 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Options
 
         public void LoadFromSettings()
         {
-            tools.Clear();
+            lstTools.Items.Clear();
             foreach (var tool in toolsService.Tools)
-                tools.Add(new ExternalTool { Title = tool.Title, Command = tool.Command, Arguments = tool.Arguments, Directory = tool.Directory, ExecuteAfterProcessing = tool.ExecuteAfterProcessing });
+                lstTools.Items.Add(new ExternalTool { Title = tool.Title, Command = tool.Command, Arguments = tool.Arguments, Directory = tool.Directory, ExecuteAfterProcessing = tool.ExecuteAfterProcessing });
+            lstTools.SelectedIndex = lstTools.Items.Count > 0 ? 0 : -1;
+            ShowTool();
         }
 
         public void SaveToSettings()
         {
-            toolsService.SaveTools(tools.Cast<ExternalTool>().ToList());
+            toolsService.SaveTools(lstTools.Items.Cast<ExternalTool>().ToList());
         }
 
         public void Reset()
         {
-            tools.Clear();
+            lstTools.Items.Clear();
+            ShowTool();
         }
 
         public string ErrorText
         {
-            get { return tools.Cast<ExternalTool>().Count(t => t.ExecuteAfterProcessing) > 1 ? "Only one tool can run on each processed file." : string.Empty; }
+            get { return lstTools.Items.Cast<ExternalTool>().Count(t => t.ExecuteAfterProcessing) > 1 ? "Only one tool can run on each processed file." : string.Empty; }
         }
 
         public string ApplyAfterRestartText
