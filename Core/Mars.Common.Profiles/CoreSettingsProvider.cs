@@ -60,7 +60,7 @@ namespace Mars.Common.Profiles
         public override void SetPropertyValues(SettingsContext context, SettingsPropertyValueCollection collection)
         {
             var root = File.Exists(FileName) ? XDocument.Load(FileName).Root : new XElement("settings");
-            foreach (SettingsPropertyValue value in collection.Cast<SettingsPropertyValue>().Where(v => v.Deserialized))
+            foreach (SettingsPropertyValue value in collection.Cast<SettingsPropertyValue>().Where(v => v.Deserialized || v.IsDirty))
             {
                 root.Elements("setting").Where(e => (string)e.Attribute("name") == value.Name).Remove();
                 var serialized = value.SerializedValue as string;
