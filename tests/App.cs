@@ -192,5 +192,9 @@ namespace Tests
         public bool ErrorDialog(string text) { Shown.Add(text); return Answer; }
 
         public bool QuestionDialog(string text) { Shown.Add(text); return Answer; }
+
+        public readonly Queue<string> Inputs = new Queue<string>();
+
+        public string InputDialog(string text, bool password) { Shown.Add(text); return Inputs.Count > 0 ? Inputs.Dequeue() : null; }
     }
 }

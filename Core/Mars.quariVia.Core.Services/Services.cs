@@ -20,6 +20,9 @@ namespace Mars.quariVia.Core.Services
 
         /// <summary>Asks a question; true for yes.</summary>
         bool QuestionDialog(string text);
+
+        /// <summary>Asks for a text (hidden when a password); null when canceled.</summary>
+        string InputDialog(string text, bool password);
     }
 
     /// <summary>Shows the message boxes on the UI thread and waits for them.</summary>
@@ -39,6 +42,20 @@ namespace Mars.quariVia.Core.Services
         public bool ErrorDialog(string text) => Show(text, MessageBoxButtons.OKCancel, MessageBoxIcon.Error) == DialogResult.OK;
 
         public bool QuestionDialog(string text) => Show(text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+
+        public string InputDialog(string text, bool password)
+        {
+            using (var form = new Form { Text = AppInfo.ProductName, ClientSize = new System.Drawing.Size(320, 96), FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                var box = new TextBox { Left = 10, Top = 30, Width = 300, UseSystemPasswordChar = password };
+                var ok = new Button { Text = "OK", Left = 154, Top = 62, DialogResult = DialogResult.OK };
+                var cancel = new Button { Text = "Cancel", Left = 236, Top = 62, DialogResult = DialogResult.Cancel };
+                form.Controls.AddRange(new Control[] { new Label { Text = text, Left = 10, Top = 8, Width = 300 }, box, ok, cancel });
+                form.AcceptButton = ok;
+                form.CancelButton = cancel;
+                return form.ShowDialog(Application.OpenForms.Cast<Form>().FirstOrDefault()) == DialogResult.OK ? box.Text : null;
+            }
+        }
 
         private DialogResult Show(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reactive.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Subjects;
 using System.Windows.Forms;
@@ -9,13 +10,14 @@ using Mars.quariVia.Core.CaptureDestinations;
 using Mars.quariVia.Core.Options;
 using Mars.quariVia.Core.Help;
 using Mars.quariVia.Core.Processing;
+using CoreSettings = Mars.quariVia.Core.Properties.Settings;
 
 namespace Mars.quariVia.Core.UI
 {
     /// <summary>
     /// Builds and drives the main form: its menu, main panel, command buttons and capture commands.
     /// </summary>
-    public abstract class CoreMainFormPresenterBase
+    public abstract partial class CoreMainFormPresenterBase
     {
         protected MainForm mainForm;
         protected List<MenuItemAdapter> menuItems;
@@ -71,6 +73,7 @@ namespace Mars.quariVia.Core.UI
             };
             Start();
             mainForm.FormClosed += (s, e) => SaveSettings();
+            isCapturing.Subscribe(capturing => ApplyLock());
         }
 
         /// <summary>
@@ -79,6 +82,7 @@ namespace Mars.quariVia.Core.UI
         public void UpdateInterface()
         {
             UpdateInterface(!isCapturing.Value);
+            ApplyLock();
         }
 
         protected abstract Control CreateMainPanel();
@@ -155,22 +159,10 @@ namespace Mars.quariVia.Core.UI
                 CaptureToFile();
         }
 
-        protected void ToggleLockedMode() { }
-
-        protected void ToggleBlockOnExit() { }
-
-        protected void ChangePassword() { }
-
-        protected void UpdateProfile() { }
-
-        protected void NewProfile() { }
-
-        protected void ShowProfileManager() { }
-
-        protected void ShowSelectProfileMenu() { }
-
         private void SaveSettings()
         {
+            if (CoreSettings.Default.BlockOnExit)
+                CoreSettings.Default.Locked = true;
             foreach (var module in ModulesSettings)
                 module.ModuleSettings.Save();
         }

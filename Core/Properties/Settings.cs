@@ -54,6 +54,21 @@ namespace Mars.quariVia.Core.Properties
         [UserScopedSetting, DefaultSettingValue("300")]
         public int ImageResolution { get { return (int)this["ImageResolution"]; } set { this["ImageResolution"] = value; } }
 
+        /// <summary>The profile last saved or loaded; empty when none.</summary>
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string CurrentProfile { get { return (string)this["CurrentProfile"]; } set { this["CurrentProfile"] = value; } }
+
+        /// <summary>The settings are locked (Admin > Block parameters).</summary>
+        [UserScopedSetting, DefaultSettingValue("False")]
+        public bool Locked { get { return (bool)this["Locked"]; } set { this["Locked"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("False")]
+        public bool BlockOnExit { get { return (bool)this["BlockOnExit"]; } set { this["BlockOnExit"] = value; } }
+
+        /// <summary>The admin password's SHA-256 hash; empty when none is set.</summary>
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string AdminPassword { get { return (string)this["AdminPassword"]; } set { this["AdminPassword"] = value; } }
+
         /// <summary>Where error reports are written; empty: ErrorReports in the settings folder.</summary>
         [UserScopedSetting, DefaultSettingValue("")]
         public string ErrorReportFolder { get { return (string)this["ErrorReportFolder"]; } set { this["ErrorReportFolder"] = value; } }
