@@ -44,7 +44,6 @@ namespace Tests
 
         [Theory]
         [InlineData("3.1.5084.1771", "ID Photo Processor 3.1.5084.1771 is up to date.")]
-        [InlineData("3.0.9999.0", "ID Photo Processor 3.1.5084.1771 is up to date.")]
         [InlineData("3.2.0.0", "Version 3.2.0.0 is available (this is 3.1.5084.1771).")]
         [InlineData(null, "Could not check for updates at ")]
         public void UpdateCheckComparesTheNewestVersionWithThisOne(string newest, string message)

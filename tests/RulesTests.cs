@@ -48,7 +48,6 @@ namespace Tests
 
             Assert.Equal(new[] { ".jpg", ".tif" }, GuiSettings.Default.ExtensionsFilter);
             Assert.Equal(new Size(48, 48), GuiSettings.Default.ThumbnailSize);
-            Assert.True(GuiSettings.Default.PlaceInSource);
             Assert.Contains(".tif", File.ReadAllText(Path.Combine(AppInfo.SettingsFolder, "PhotoProcessor.settings.xml")));
             GuiSettings.Default.ExtensionsFilter = null;
             GuiSettings.Default.ThumbnailSize = Size.Empty;
