@@ -31,7 +31,9 @@ namespace Mars.quariVia.Core.Help
         {
             var text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help.txt"));
             var form = new Form { Text = appInfo.ProductName + " Help", Size = new Size(640, 520), StartPosition = FormStartPosition.CenterParent };
-            form.Controls.Add(new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill, Text = text.Replace("\r\n", "\n").Replace("\n", "\r\n") });
+            var box = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill, Text = text.Replace("\r\n", "\n").Replace("\n", "\r\n") };
+            form.Controls.Add(box);
+            form.Shown += (s, e) => box.Select(0, 0);
             form.Show(Application.OpenForms.Cast<Form>().FirstOrDefault());
         }
 
