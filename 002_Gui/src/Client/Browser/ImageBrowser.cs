@@ -81,6 +81,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 		{
 			imageList.ImageSize = imageSize;
 			HandleCreated     += (s, e) => thumbnailRetriever.Start();
+			HandleDestroyed   += (s, e) => { lock (reloadItems) fileSystemWatcher.EnableRaisingEvents = false; Stop(); };
 			Load              += (s, e) => Navigate(cmbFolder.SelectedFolder);
 			fileSystemWatcher.Created += (s, e) => RequestReload();
 			fileSystemWatcher.Changed += (s, e) => RequestReload();
@@ -352,7 +353,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 		private void OnSelectionChanged(object sender, EventArgs e) { SelectionChanged(sender, e); }
 
 		public void Navigate(string path) { Navigate(new ShellItem(path)); }
-		public void Start() { thumbnailRetriever.Start(); }
+		public void Start() { if (IsHandleCreated) thumbnailRetriever.Start(); }
 		public void Stop() { thumbnailRetriever.Stop(); }
 
 		public ShellItem CurrentFolder
@@ -410,7 +411,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 		private void InvokeReloadItems()
 		{
 			Action a = ReloadItems;
-			fileView.BeginInvoke(a);
+			lock (reloadItems) if (IsHandleCreated && fileSystemWatcher.EnableRaisingEvents) fileView.BeginInvoke(a);
 		}
 
 

@@ -38,6 +38,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 
 		public void Stop()
 		{
+			if (thread == null) return;
 			shouldStop = true;
 			ready.Set();
 			thread.Join();
