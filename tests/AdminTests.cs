@@ -54,7 +54,7 @@ namespace Tests
                 Assert.True(App.Run(() => menu.Single(i => i.Text == "second").Checked));
                 App.Run(() => menu.Single(i => i.Text == "first").PerformClick());
                 Assert.Equal("changed first", events.Last());
-                Assert.Equal(first, App.Run(() => app.Browser.Path));
+                Assert.Equal(first, App.Run(() => app.Browser.AbsolutePath));
                 Assert.Equal(ThumbnailSize.Small, App.Run(() => app.Browser.ImageSize));
             }
             Assert.Equal("first", CoreSettings.Default.CurrentProfile);
@@ -75,7 +75,7 @@ namespace Tests
                     var manager = Application.OpenForms.OfType<ProfileManagerForm>().Single();
                     manager.lstProfiles.SelectedItem = "managed";
                     manager.btnLoad.PerformClick();
-                    Assert.Equal(folder, app.Browser.Path);
+                    Assert.Equal(folder, app.Browser.AbsolutePath);
                     manager.btnDelete.PerformClick();
                     Assert.DoesNotContain("managed", manager.lstProfiles.Items.Cast<string>());
                     manager.Close();

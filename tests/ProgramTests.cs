@@ -37,12 +37,12 @@ namespace Tests
                     Assert.Equal(new[] { "Process to TWAIN", "Process to file", "Process to clipboard", "Processing settings", "Profile", "Close" },
                         app.Form.CommandsPanel.Controls.OfType<CommandButton>().OrderBy(b => b.Top).Select(b => b.Text));
                     Assert.NotNull(App.Find<StatusStrip>(app.Form));
-                    Assert.Equal(folder, app.Browser.Path);
+                    Assert.Equal(folder, app.Browser.AbsolutePath);
                 });
             }
             GuiSettings.Default.Path = "";
             using (var app = new App())
-                Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.Personal), App.Run(() => app.Browser.Path));
+                Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.Personal), App.Run(() => app.Browser.AbsolutePath));
         }
 
         [Fact]
@@ -62,10 +62,10 @@ namespace Tests
                 App.WaitFor(() => app.Items.SequenceEqual(new[] { "zfolder", "c.png", "d.bmp" }));
 
                 App.Run(() => App.Field<Button>(app.Browser, "btnFolderUp").PerformClick());
-                Assert.Equal(Path.GetDirectoryName(folder), App.Run(() => app.Browser.Path));
+                Assert.Equal(Path.GetDirectoryName(folder), App.Run(() => app.Browser.AbsolutePath));
                 App.Run(() => app.Browser.Navigate(folder));
                 App.Run(() => App.Raise(app.ListView, "OnKeyDown", new KeyEventArgs(Keys.Back)));
-                Assert.Equal(Path.GetDirectoryName(folder), App.Run(() => app.Browser.Path));
+                Assert.Equal(Path.GetDirectoryName(folder), App.Run(() => app.Browser.AbsolutePath));
 
                 var folderBox = App.Find<GongSolutions.Shell.ShellComboBox>(app.Form);
                 App.Run(() =>
@@ -73,7 +73,15 @@ namespace Tests
                     folderBox.SelectedIndex = folderBox.Items.Count - 2;
                     App.Raise(folderBox, "OnSelectionChangeCommitted", EventArgs.Empty);
                 });
-                Assert.Equal(Path.GetDirectoryName(Path.GetDirectoryName(folder)), App.Run(() => app.Browser.Path));
+                Assert.Equal(Path.GetDirectoryName(Path.GetDirectoryName(folder)), App.Run(() => app.Browser.AbsolutePath));
+                App.Run(() =>
+                {
+                    folderBox.SelectedIndex = 0;
+                    App.Raise(folderBox, "OnSelectionChangeCommitted", EventArgs.Empty);
+                });
+                Assert.Equal("/", App.Run(() => app.Browser.AbsolutePath));
+                Assert.Contains("tmp", app.Items);
+                Assert.EndsWith(" KB", App.Run(() => App.Find<StatusStrip>(app.Form).Items[3].Text));
             }
         }
 
@@ -250,7 +258,7 @@ namespace Tests
             App.Run(() => app.Menu("File", "Exit").PerformClick());
             Assert.False(App.Run(() => app.Form.Visible));
             GuiSettings.Default.Reload();
-            Assert.Equal(Path.Combine(folder, "zfolder"), GuiSettings.Default.Path);
+            Assert.Equal(Path.Combine(folder, "zfolder"), new Uri(GuiSettings.Default.Path).LocalPath);
             app.Container.Dispose();
 
             app = new App(folder);

@@ -39,7 +39,7 @@ namespace GongSolutions.Shell
         protected override void OnFormat(ListControlConvertEventArgs e)
         {
             base.OnFormat(e);
-            if (!ShowFileSystemPath && e.ListItem is ShellItem item) e.Value = item.DisplayName;
+            if (e.ListItem is ShellItem item) e.Value = ShowFileSystemPath ? item.FileSystemPath : item.DisplayName;
         }
 
         protected override void OnSelectionChangeCommitted(EventArgs e)

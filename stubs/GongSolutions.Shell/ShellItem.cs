@@ -1,4 +1,4 @@
-// Stand-in for GongSolutions.Shell's ShellItem (a Windows shell namespace item): here a plain file system path.
+// Stand-in for GongSolutions.Shell's ShellItem (a Windows shell namespace item): here a file system path, shown as its file URI.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,9 +12,10 @@ namespace GongSolutions.Shell
     {
         private bool? isFolder;
 
-        /// <summary>The item at the path; "" is the user's home folder.</summary>
+        /// <summary>The item at the path or file URI; "" is the user's home folder.</summary>
         public ShellItem(string path)
         {
+            if (path != null && path.StartsWith(Uri.UriSchemeFile + ":")) path = new Uri(path).LocalPath;
             var full = Path.GetFullPath(string.IsNullOrEmpty(path) ? Environment.GetFolderPath(Environment.SpecialFolder.Personal) : path);
             FileSystemPath = full == Path.GetPathRoot(full) ? full : full.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
         }
@@ -34,7 +35,8 @@ namespace GongSolutions.Shell
         }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public override string ToString() => FileSystemPath;
+        /// <summary>The item's absolute file URI.</summary>
+        public override string ToString() => Uri.UriSchemeFile + "://" + string.Join("/", FileSystemPath.Split('/').Select(Uri.EscapeDataString));
         public override bool Equals(object obj) => obj is ShellItem s && s.FileSystemPath == FileSystemPath;
         public override int GetHashCode() => FileSystemPath.GetHashCode();
     }
