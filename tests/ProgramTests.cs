@@ -108,17 +108,25 @@ namespace Tests
         [Fact]
         public void TypingTheFirstLettersSelectsTheFile()
         {
-            using (var app = new App(Pictures()))
+            var folder = Pictures();
+            using (var app = new App(folder))
             {
                 Assert.Equal(3, app.Items.Length);
+                var box = App.Run(() => App.Find<FileNameComboBox>(app.Form));
                 App.Run(() =>
                 {
                     App.Raise(app.ListView, "OnKeyPress", new KeyPressEventArgs('b'));
-                    var box = App.Find<FileNameComboBox>(app.Form);
                     Assert.Equal("b.png", box.Text);
                     App.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
                 });
                 Assert.Equal(new[] { "b.png" }, App.Run(() => app.Browser.SelectedItems.Select(i => i.DisplayName).ToArray()));
+                App.Run(() =>
+                {
+                    File.Copy(Path.Combine(folder, "a.jpg"), Path.Combine(folder, "new.jpg"));
+                    box.Text = "new.jpg";
+                    App.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                    Assert.Equal("b.png", app.Browser.SelectedItems.Single().DisplayName);
+                });
             }
         }
 

@@ -309,7 +309,8 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 		private void SelectFileByName(String name)
 		{
 			var index = fileViewItems.Where(item => item.ListViewItem.Text.Equals(name, StringComparison.InvariantCultureIgnoreCase))
-				.Select(item => fileViewItems.IndexOf(item)).FirstOrDefault();
+				.Select(item => fileViewItems.IndexOf(item)).DefaultIfEmpty(-1).First();
+			if (index < 0) return;
 			fileView.EnsureVisible(index);
 			fileView.SelectedIndices.Clear();
 			fileViewItems[index].ListViewItem.Selected = true;
