@@ -91,6 +91,11 @@ namespace Tests
                 App.Run(() => actions.ShowDropDown());
                 App.Post(() => actions.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Copy").PerformClick());
                 App.WaitFor(() => File.Exists(Path.Combine(copies, "my photo.jpg")) && !Application.OpenForms.OfType<ExternalToolDialog>().Any());
+                var tool = GuiSettings.Default.ExternalTools.Single();
+                tool.Command = "no-such-tool";
+                App.Run(() => actions.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Copy").PerformClick());
+                Assert.StartsWith("Copy", app.Messages.Shown.Single());
+                tool.Command = "cp";
                 File.Delete(Path.Combine(copies, "my photo.jpg"));
                 App.Run(() => app.Menu("Capture", "Process to file").PerformClick());
                 App.WaitFor(() => File.Exists(Path.Combine(copies, "my photo.jpg")));

@@ -13,6 +13,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 
         private AutoResetEvent processHandle;
         private AutoResetEvent dialogHandle;
+        private Exception startError;
 
         public string Title { get; set; }
         public string Command { get; set; }
@@ -31,6 +32,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
             var dialog = new ExternalToolDialog() { ExternalToolTitle = Title, Owner = Form.ActiveForm };
             processHandle = new AutoResetEvent(false);
             dialogHandle = new AutoResetEvent(false);
+            startError = null;
 
             ThreadPool.QueueUserWorkItem(_ => ExecuteProcess(startInfo));
             ThreadPool.QueueUserWorkItem(_ => MonitorProc(dialog));
@@ -39,6 +41,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
             dialogHandle.Set();
             processHandle = null;
             dialogHandle = null;
+            if (startError != null) throw startError;
         }
 
         private void MonitorProc(ExternalToolDialog dialog)
@@ -61,16 +64,26 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 
         private void ExecuteProcess(ProcessStartInfo startInfo)
         {
-            var process = Process.Start(startInfo);
+            Process process;
+            try
+            {
+                process = Process.Start(startInfo);
+            }
+            catch (Exception e)
+            {
+                startError = e;
+                processHandle?.Set();
+                return;
+            }
 
-            Func<bool> stillActive = () => dialogHandle != null && !dialogHandle.WaitOne(WaitPeriod);
+            Func<bool> stillActive = () => !(dialogHandle?.WaitOne(WaitPeriod) ?? true);
             Func<bool> stillExecuting = () => !process.WaitForExit(WaitPeriod);
 
             do { } while (stillActive() && stillExecuting());
 
             if (stillActive())
             {
-                processHandle.Set();
+                processHandle?.Set();
             }
         }
 

@@ -322,7 +322,14 @@ namespace Mars.quariVia.PhotoProcessor.Gui
       private void ExecuteExternalTool(ExternalTool externalTool)
       {
          var selectedSources = SelectedFiles.Collect(this.browser);
-         this.ExternalToolsService.Execute(externalTool, selectedSources);
+         try
+         {
+            this.ExternalToolsService.Execute(externalTool, selectedSources);
+         }
+         catch (Exception ex)
+         {
+            this.MessagingService.Exclamation(externalTool.Title + "\n\n" + ex.Message);
+         }
       }
 
       /// <summary>
