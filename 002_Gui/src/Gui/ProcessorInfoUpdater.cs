@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Mars.Common.Tools;
 using Mars.quariVia.Core;
@@ -78,9 +79,16 @@ namespace Mars.quariVia.PhotoProcessor.Gui
 				infoBar.PreviewScaleStatus.Text = "";
 				return;
 			}
-			var driveInfo = new DriveInfo(pathRoot);
-			long availFreeSpace = driveInfo.AvailableFreeSpace;
-			infoBar.PreviewScaleStatus.Text = availFreeSpace.FmtLengthKB();
+			try
+			{
+				var driveInfo = new DriveInfo(pathRoot);
+				long availFreeSpace = driveInfo.AvailableFreeSpace;
+				infoBar.PreviewScaleStatus.Text = availFreeSpace.FmtLengthKB();
+			}
+			catch (Exception e) when (e is ArgumentException || e is IOException)
+			{
+				infoBar.PreviewScaleStatus.Text = "";
+			}
 		}
 	}
 }
