@@ -41,7 +41,7 @@ namespace Mars.quariVia.Core.CaptureDestinations
         /// </summary>
         private static void ShareWithX11(Image image)
         {
-            var file = Path.Combine(Path.GetTempPath(), "idphoto-clipboard.png");
+            var file = Path.GetTempFileName();
             image.Save(file, ImageFormat.Png);
             try
             {
@@ -51,6 +51,10 @@ namespace Mars.quariVia.Core.CaptureDestinations
             catch (Win32Exception)
             {
                 // no xclip: Mono's own clipboard only
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }

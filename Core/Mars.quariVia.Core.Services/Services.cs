@@ -45,16 +45,20 @@ namespace Mars.quariVia.Core.Services
 
         public string InputDialog(string text, bool password)
         {
-            using (var form = new Form { Text = AppInfo.ProductName, ClientSize = new System.Drawing.Size(320, 96), FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            Func<string> ask = () =>
             {
-                var box = new TextBox { Left = 10, Top = 30, Width = 300, UseSystemPasswordChar = password };
-                var ok = new Button { Text = "OK", Left = 154, Top = 62, DialogResult = DialogResult.OK };
-                var cancel = new Button { Text = "Cancel", Left = 236, Top = 62, DialogResult = DialogResult.Cancel };
-                form.Controls.AddRange(new Control[] { new Label { Text = text, Left = 10, Top = 8, Width = 300 }, box, ok, cancel });
-                form.AcceptButton = ok;
-                form.CancelButton = cancel;
-                return form.ShowDialog(Application.OpenForms.Cast<Form>().FirstOrDefault()) == DialogResult.OK ? box.Text : null;
-            }
+                using (var form = new Form { Text = AppInfo.ProductName, ClientSize = new System.Drawing.Size(320, 96), FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+                {
+                    var box = new TextBox { Left = 10, Top = 30, Width = 300, UseSystemPasswordChar = password };
+                    var ok = new Button { Text = "OK", Left = 154, Top = 62, DialogResult = DialogResult.OK };
+                    var cancel = new Button { Text = "Cancel", Left = 236, Top = 62, DialogResult = DialogResult.Cancel };
+                    form.Controls.AddRange(new Control[] { new Label { Text = text, Left = 10, Top = 8, Width = 300 }, box, ok, cancel });
+                    form.AcceptButton = ok;
+                    form.CancelButton = cancel;
+                    return form.ShowDialog(Application.OpenForms.Cast<Form>().FirstOrDefault()) == DialogResult.OK ? box.Text : null;
+                }
+            };
+            return SynchronizationContext.Current is WindowsFormsSynchronizationContext ? ask() : Observable.Start(ask, uiScheduler).Wait();
         }
 
         private DialogResult Show(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
