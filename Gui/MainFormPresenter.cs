@@ -31,7 +31,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui
       /// <summary>
       /// Actions menu item (on the context menu)
       /// </summary>
-      private MenuItemAdapter contexMenuActions;
+      private MenuItemAdapter contextMenuActions;
       /// <summary>
       /// Capture to TWAIN menu item (on the context menu).
       /// </summary>
@@ -176,7 +176,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui
             explorer.Items.Add(new MenuItemSeparator());
 
             explorer.Items.Add(this.miSmallIcons = new MenuItemAdapter(Mars.quariVia.PhotoProcessor.Gui.Properties.Resources.Thumbnails_Small, Click: (s, e) => this.SetImageSize(ThumbnailSize.Small)));
-            explorer.Items.Add(this.miMediumIcons = new MenuItemAdapter(Mars.quariVia.PhotoProcessor.Gui.Properties.Resources.Thumbnails_Medium, Click: (s, e) => this.SetImageSize(ThumbnailSize.Meduim)));
+            explorer.Items.Add(this.miMediumIcons = new MenuItemAdapter(Mars.quariVia.PhotoProcessor.Gui.Properties.Resources.Thumbnails_Medium, Click: (s, e) => this.SetImageSize(ThumbnailSize.Medium)));
             explorer.Items.Add(this.miLargeIcons = new MenuItemAdapter(Mars.quariVia.PhotoProcessor.Gui.Properties.Resources.Thumbnails_Large, Click: (s, e) => this.SetImageSize(ThumbnailSize.Large)));
 
             explorer.Items.Add(new MenuItemSeparator());
@@ -273,7 +273,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui
                                   image: null,
                                   onClick: (s, args) => this.ExecuteExternalTool(externalTool)) { Enabled = this.HasSelectedSources };
 
-         actionsMenuItem.DropDownItems.AddRange(actionMenuItems.Cast<ToolStripItem>().ToArray());
+         actionsMenuItem.DropDownItems.AddRange(actionMenuItems.ToArray());
       }
 
       /// <summary>
@@ -298,8 +298,8 @@ namespace Mars.quariVia.PhotoProcessor.Gui
          menuItems.Add(new MenuItemSeparator());
 
          // Menu Actions
-         this.contexMenuActions = new MenuItemAdapter(Mars.quariVia.PhotoProcessor.Gui.Properties.Resources.Main_MenuActions);
-         menuItems.Add(this.contexMenuActions);
+         this.contextMenuActions = new MenuItemAdapter(Mars.quariVia.PhotoProcessor.Gui.Properties.Resources.Main_MenuActions);
+         menuItems.Add(this.contextMenuActions);
 
          menuItems.Add(new MenuItemSeparator());
 
@@ -307,7 +307,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui
          menuItems.Add(this.cmiShowProperties = new MenuItemAdapter(Mars.quariVia.PhotoProcessor.Gui.Properties.Resources.Main_MenuProperties, Click: (s, e) => this.ShowItemProperties()));
 
          var contextMenu = new ContextMenuStrip();
-         contextMenu.Opening += (s, e) => this.FillActionsMenu(this.contexMenuActions);
+         contextMenu.Opening += (s, e) => this.FillActionsMenu(this.contextMenuActions);
          contextMenu.Items.AddRange(menuItems.Select(e => e.GetToolStripItem()).ToArray());
 
          return contextMenu;
@@ -445,7 +445,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui
          var result = Mars.quariVia.PhotoProcessor.Gui.Properties.Settings.Default.ThumbnailSize;
          if (result.IsEmpty)
          {
-            result = ThumbnailSize.Meduim;
+            result = ThumbnailSize.Medium;
          }
 
          return result;
@@ -534,7 +534,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui
       {
          this.browser.ImageSize = imageSize;
          this.miSmallIcons.Checked = this.browser.ImageSize == ThumbnailSize.Small;
-         this.miMediumIcons.Checked = this.browser.ImageSize == ThumbnailSize.Meduim;
+         this.miMediumIcons.Checked = this.browser.ImageSize == ThumbnailSize.Medium;
          this.miLargeIcons.Checked = this.browser.ImageSize == ThumbnailSize.Large;
 
          Mars.quariVia.PhotoProcessor.Gui.Properties.Settings.Default.ThumbnailSize = this.browser.ImageSize;

@@ -30,7 +30,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
     /// <summary>The browser's thumbnail sizes.</summary>
     public static class ThumbnailSize
     {
-        public static readonly Size Small = new Size(48, 48), Meduim = new Size(96, 96), Large = new Size(160, 160);
+        public static readonly Size Small = new Size(48, 48), Medium = new Size(96, 96), Large = new Size(160, 160);
     }
 
     /// <summary>Orders folders first, then by name, ignoring case.</summary>

@@ -320,9 +320,8 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 
 		private FileViewItem GetCurrentStatusItem()
 		{
-			var index = fileView.SelectedIndices.Cast<object>().Select(i => i).LastOrDefault();
-			var item = index!=null?fileViewItems[(int) index]:null;
-			return item;
+			var index = fileView.SelectedIndices.Cast<object>().LastOrDefault();
+			return index!=null?fileViewItems[(int) index]:null;
 		}
 		
 		private void SelectedIndexChanged(object sender, EventArgs e)    { OnSelectionChanged(this, EventArgs.Empty); }

@@ -156,24 +156,24 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Options
 
         void SelectDestination()
         {
-            var result = new FolderBrowserDialog { SelectedPath = txtDestination.Text };
-            if (result.ShowDialog() == DialogResult.OK) {
-                txtDestination.Text = result.SelectedPath;
+            var dialog = new FolderBrowserDialog { SelectedPath = txtDestination.Text };
+            if (dialog.ShowDialog() == DialogResult.OK) {
+                txtDestination.Text = dialog.SelectedPath;
             }
         }
 
         void SelectUnprocessedDestination()
         {
-            var result = new FolderBrowserDialog { SelectedPath = txtUnprocessedDestination.Text };
-            if (result.ShowDialog() == DialogResult.OK) {
-                txtUnprocessedDestination.Text = result.SelectedPath;
+            var dialog = new FolderBrowserDialog { SelectedPath = txtUnprocessedDestination.Text };
+            if (dialog.ShowDialog() == DialogResult.OK) {
+                txtUnprocessedDestination.Text = dialog.SelectedPath;
             }
         }
 
         public void SaveToSettings()
         {
-            var information = cbQuality.SelectedItem as QualityComboItem? ?? new QualityComboItem();
-            Settings.Default.ImageCompression = 100 - information.Value;
+            var quality = cbQuality.SelectedItem as QualityComboItem? ?? new QualityComboItem();
+            Settings.Default.ImageCompression = 100 - quality.Value;
             Settings.Default.LimitImageSize = cbSizeLimit.Checked;
             Settings.Default.ImageSizeLimit = (int)udSizeLimit.Value;
             Settings.Default.SetImageResolution = cbSetResolution.Checked;

@@ -114,10 +114,9 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 
 		private static ImageFormatConverter GetImageConverter()
 		{
-			var converter = Properties.Settings.Default.DestinationFormat == 0
+			return Properties.Settings.Default.DestinationFormat == 0
 				? ImageFormatConverter.Default
 				: new ImageFormatConverter(ImageFormatConverter.Infos[Properties.Settings.Default.DestinationFormat - 1]);
-			return converter;
 		}
 
 		private void OnCancelRequest()

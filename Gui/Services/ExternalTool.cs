@@ -46,7 +46,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 
         private void MonitorProc(ExternalToolDialog dialog)
         {
-            var events = new[] { processHandle, dialogHandle }.Cast<WaitHandle>().ToArray();
+            var events = new WaitHandle[] { processHandle, dialogHandle };
             var signaled = WaitHandle.WaitAny(events);
 
             if (signaled == 0)
