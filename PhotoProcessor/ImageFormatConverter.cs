@@ -88,10 +88,10 @@ namespace Mars.quariVia.PhotoProcessor
 
         protected bool ShouldLeaveSourceFileIntact(string fileName)
         {
-            bool noConvertion = extension == string.Empty;
+            bool noConversion = extension == string.Empty;
             bool sameExtension = string.Compare(Path.GetExtension(fileName), extension,
                 StringComparison.InvariantCultureIgnoreCase) == 0;
-            return noConvertion ? true : sameExtension;
+            return noConversion ? true : sameExtension;
         }
 
         private string GetNewName(string fileName)
