@@ -72,6 +72,7 @@ namespace Mars.quariVia.PhotoProcessor
             }
             catch (Exception ex)
             {
+                success = false;
                 OnProcessingError(ex);
             }
 
