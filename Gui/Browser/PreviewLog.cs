@@ -123,7 +123,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 					}
 					var fileName = string.Format("{0:yyyyMMdd-HHmmssfffffffzz}_{1:D4}.jpg", timestamp, index);
 					var path = Path.Combine(directory, fileName);
-					image.Save(path);
+					image.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
 				}
 				
 				readonly DateTime timestamp = DateTime.Now;

@@ -79,8 +79,8 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
 				try
 				{
 					var stretchRect = ResizingUtils.StretchTo(item.ImageSize, ImageSize);
-					var thumbnail = ThumbnailCreator.GetThumbNail(item.ShellItem, stretchRect.Size);
-					image = StretchImage(thumbnail, stretchRect);
+					using (var thumbnail = ThumbnailCreator.GetThumbNail(item.ShellItem, stretchRect.Size))
+						image = StretchImage(thumbnail, stretchRect);
 				}
 				catch (UnauthorizedAccessException e)
 				{

@@ -12,7 +12,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
         private const int WaitPeriod = 100;
 
         private AutoResetEvent processHandle;
-        private AutoResetEvent dialogHandle;
+        private ManualResetEvent dialogHandle;
         private Exception startError;
 
         public string Title { get; set; }
@@ -31,7 +31,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
             var startInfo = new ProcessStartInfo(Command, BuildArguments(files)) { UseShellExecute = false, WorkingDirectory = Directory };
             var dialog = new ExternalToolDialog() { ExternalToolTitle = Title, Owner = Form.ActiveForm };
             processHandle = new AutoResetEvent(false);
-            dialogHandle = new AutoResetEvent(false);
+            dialogHandle = new ManualResetEvent(false);
             startError = null;
 
             ThreadPool.QueueUserWorkItem(_ => ExecuteProcess(startInfo));
