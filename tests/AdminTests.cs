@@ -31,10 +31,11 @@ namespace Tests
             var first = TestEnvironment.NewFolder("first");
             var second = TestEnvironment.NewFolder("second");
             var events = new System.Collections.Generic.List<string>();
+            object module = null;
             PhotoProcessorGuiModuleAppSettings.ProfileSaving += (s, e) => events.Add("saving");
-            PhotoProcessorGuiModuleAppSettings.ProfileUpdated += (s, e) => events.Add("updated " + e.Data);
+            PhotoProcessorGuiModuleAppSettings.ProfileUpdated += (s, e) => { module = s; events.Add("updated " + e.Data); };
             PhotoProcessorGuiModuleAppSettings.ProfileChanged += (s, e) => events.Add("changed " + e.Data);
-            PhotoProcessorGuiModuleAppSettings.LatestProfileModified += (s, e) => events.Add("modified");
+            PhotoProcessorGuiModuleAppSettings.LatestProfileModified += (s, e) => events.Add(s == module ? "modified" : "");
             using (var app = new App(first))
             {
                 App.Run(() => app.Menu("Explorer", "Small icons").PerformClick());
@@ -48,6 +49,7 @@ namespace Tests
                 App.Run(() => app.Menu("Explorer", "Large icons").PerformClick());
                 Admin(app, "Update profile");
                 Assert.Contains("160, 160", File.ReadAllText(ProfileFile("second")));
+                File.WriteAllText(ProfileFile("gone"), "<profile><module id=\"Core\"><setting name=\"Gone\" /></module></profile>");
 
                 App.Run(() => app.Button("Profile").PerformClick());
                 var menu = App.Run(() => app.Button("Profile").ContextMenuStrip.Items.Cast<ToolStripMenuItem>().ToArray());
@@ -56,6 +58,9 @@ namespace Tests
                 Assert.Equal("changed first", events.Last());
                 Assert.Equal(first, App.Run(() => app.Browser.AbsolutePath));
                 Assert.Equal(ThumbnailSize.Small, App.Run(() => app.Browser.ImageSize));
+                Assert.ThrowsAny<System.Exception>(() => App.Run(() => menu.Single(i => i.Text == "gone").PerformClick()));
+                App.Run(() => app.Browser.Navigate(second));
+                Assert.Equal("modified", events.Last());
             }
             Assert.Equal("first", CoreSettings.Default.CurrentProfile);
         }

@@ -64,13 +64,19 @@ namespace Mars.Common.Profiles
         {
             var profile = XElement.Load(FileOf(name));
             loading = true;
-            foreach (var module in modules)
-                foreach (var setting in profile.Elements("module").Where(e => (string)e.Attribute("id") == module.ModuleId).Elements("setting"))
-                {
-                    var value = new SettingsPropertyValue(module.ModuleSettings.Properties[(string)setting.Attribute("name")]) { SerializedValue = setting.Value };
-                    module.ModuleSettings[value.Name] = setting.Attribute("null") != null ? null : value.PropertyValue;
-                }
-            loading = false;
+            try
+            {
+                foreach (var module in modules)
+                    foreach (var setting in profile.Elements("module").Where(e => (string)e.Attribute("id") == module.ModuleId).Elements("setting"))
+                    {
+                        var value = new SettingsPropertyValue(module.ModuleSettings.Properties[(string)setting.Attribute("name")]) { SerializedValue = setting.Value };
+                        module.ModuleSettings[value.Name] = setting.Attribute("null") != null ? null : value.PropertyValue;
+                    }
+            }
+            finally
+            {
+                loading = false;
+            }
             Current = name;
             SaveModules();
             foreach (var module in modules)

@@ -75,10 +75,13 @@ namespace Mars.quariVia.Core.Help
             Version newest;
             try
             {
-                var text = address.StartsWith("http://") || address.StartsWith("https://")
-                    ? new WebClient().DownloadString(address)
-                    : File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, address));
-                newest = new Version(text.Trim());
+                using (var client = new WebClient())
+                {
+                    var text = address.StartsWith("http://") || address.StartsWith("https://")
+                        ? client.DownloadString(address)
+                        : File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, address));
+                    newest = new Version(text.Trim());
+                }
             }
             catch (Exception e)
             {

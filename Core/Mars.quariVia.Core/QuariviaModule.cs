@@ -63,13 +63,15 @@ namespace Mars.quariVia.Core
             foreach (var type in assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(IService).IsAssignableFrom(t)))
             {
                 var key = type.GetCustomAttribute<ServiceKeyAttribute>();
-                if (key != null)
-                {
-                    builder.RegisterType(type).Keyed(key.Key, key.Service).PropertiesAutowired();
-                    continue;
-                }
                 var metas = new[] { type }.Concat(type.GetInterfaces())
                     .Select(t => t.GetCustomAttribute<ServiceMetaAttribute>()).Where(m => m != null).ToList();
+                if (key != null)
+                {
+                    var keyed = builder.RegisterType(type).Keyed(key.Key, key.Service).PropertiesAutowired();
+                    if (metas.Any(m => m.Shared))
+                        keyed.SingleInstance();
+                    continue;
+                }
                 var registration = builder.RegisterType(type).AsImplementedInterfaces().PropertiesAutowired();
                 var own = type.GetCustomAttribute<ServiceMetaAttribute>();
                 if (own != null && own.RegisterSelf)
